@@ -165,7 +165,7 @@ window.addEventListener('DOMContentLoaded',function(){var el=document.getElement
                 + "<div class='ntp-logo'><div class='ntp-logo-icon'><span>Σ</span></div><div class='ntp-brand'>LOGOS SIGMA</div></div>"
                 + $"<div class='ntp-search'><div class='ntp-search-inner'><input class='ntp-search-input' id='ntpSearch' placeholder='{Esc(Loc.T("Search with {0} or enter a URL", engine))}' autocomplete='off'><button class='ntp-search-btn' onclick='ntpGo()'>→</button></div></div>"
                 + $"<div class='ntp-shortcuts'>{sb}</div>"
-                + $"<div class='ntp-security'><span style='color:var(--accent-dark)'>🛡️</span><span class='ntp-security-text'>{Loc.T("Protected by")} <strong>SIGMA-MR SHA-261</strong> {Loc.T("· Ad blocker is on")}</span></div></div>"
+                + $"<div class='ntp-security'><span style='color:var(--accent-dark)'>🛡️</span><span class='ntp-security-text'>{Loc.T("Protected by")} <strong>SIGMA-MR SHA-261</strong> {(Store.Settings.adblock ? Loc.T("· Ad blocker is on") : "")}</span></div></div>"
                 + Foot();
         }
 

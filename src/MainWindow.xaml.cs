@@ -69,6 +69,7 @@ namespace LogosBrowser
             MenuBtn.Click    += (s, e) => Navigate(_active, "logos://settings");
             ShieldBtn.Click  += (s, e) => Navigate(_active, "logos://security");
             StarBtn.Click    += (s, e) => ToggleBookmark();
+            AdblockBtn.Click += (s, e) => { Store.Settings.adblock = !Store.Settings.adblock; Store.SaveSettings(); RerenderInternal(); };
             ThemeBtn.Click   += (s, e) => { Store.Settings.theme = Store.Settings.theme == "dark" ? "light" : "dark"; Store.SaveSettings(); ApplyTheme(); RerenderInternal(); };
             LangBtn.Click    += (s, e) => { Loc.Toggle(); Store.Settings.lang = Loc.Lang; Store.SaveSettings(); ApplyChrome(); RerenderInternal(); };
 
@@ -136,6 +137,14 @@ namespace LogosBrowser
                 // stops WebView2 from opening its own window.
                 core.NewWindowRequested += (a, b) => { b.Handled = true; NewTab(b.Uri); };
                 core.DownloadStarting += (a, b) => OnDownloadStarting(b);
+                // Ad & tracker blocker: the setting is read at request time, so switching it
+                // applies at once to every tab. Blocked requests get an empty 403.
+                core.AddWebResourceRequestedFilter("*", CoreWebView2WebResourceContext.All, CoreWebView2WebResourceRequestSourceKinds.Document);
+                core.WebResourceRequested += (a, b) =>
+                {
+                    if (Store.Settings.adblock && Uri.TryCreate(b.Request.Uri, UriKind.Absolute, out var u) && new[] { "doubleclick", "analytics", "taboola" }.Any(h => u.Host.Contains(h)))
+                        b.Response = core.Environment.CreateWebResourceResponse(null, 403, "Blocked", "");
+                };
                 // The first page is chosen only after the core exists, since NavigateToString
                 // needs CoreWebView2; earlier navigations to internal pages only record the URL.
                 if (tab.Internal) core.NavigateToString(Internal.Page(tab.Url));
@@ -430,6 +439,7 @@ namespace LogosBrowser
             DlBtn.ToolTip = Loc.T("Downloads");
             MenuBtn.ToolTip = Loc.T("Settings");
             ShieldBtn.ToolTip = Loc.T("SIGMA-MR SHA-261 Security");
+            AdblockBtn.ToolTip = Loc.T("Ad blocker");
             LangBtn.Content = Loc.Lang == "vi" ? "EN" : "VI";
             LangBtn.ToolTip = Loc.T("Language");
             StatusText.Text = Loc.T("Ready");

@@ -30,6 +30,14 @@ namespace LogosBrowser.Tests
         }
 
         [Fact]
+        public void HomeSaysTheAdBlockerIsOnOnlyWhileItIs()
+        {
+            Assert.Contains("· Ad blocker is on", Internal.Page("logos://home"));
+            Store.Settings.adblock = false;
+            Assert.DoesNotContain("Ad blocker is on", Internal.Page("logos://home"));
+        }
+
+        [Fact]
         public void HistoryPageListsEntriesInStoreOrderWithTheirDeleteIndex()
         {
             var empty = Internal.Page("logos://history");
