@@ -419,6 +419,10 @@ namespace LogosBrowser
             _suppressOmni = true;
             if (t.Internal)
                 AddrBox.Text = t.Url == "logos://home" ? "" : t.Url;
+            // With "Always show full URLs" off, an https address is shown without "https://" and
+            // then without "www."; Enter still opens it, since Navigate puts https:// back.
+            else if (!Store.Settings.showFullUrls && t.Url.StartsWith("https://"))
+                AddrBox.Text = t.Url.StartsWith("https://www.") ? t.Url.Substring(12) : t.Url.Substring(8);
             else
                 AddrBox.Text = t.Url;
             _suppressOmni = false;
