@@ -79,8 +79,9 @@ namespace LogosBrowser
             AddrBox.TextChanged += (s, e) => { if (!_suppressOmni) UpdateOmni(); };
             AddrBox.PreviewKeyDown += OnAddrKey;
             // Closing on focus loss also makes FetchSuggest's late results skip reopening, since
-            // it rechecks IsKeyboardFocused.
-            AddrBox.LostKeyboardFocus += (s, e) => _omniPopup.IsOpen = false;
+            // it rechecks IsKeyboardFocused. A suggestion row takes focus on mouse down, so the
+            // popup stays open until the click's mouse up commits it.
+            AddrBox.LostKeyboardFocus += (s, e) => { if (!(e.NewFocus is ListBoxItem li && _omniList.Items.Contains(li))) _omniPopup.IsOpen = false; };
 
             PreviewKeyDown += OnShortcut;
 
@@ -109,8 +110,9 @@ namespace LogosBrowser
             var wv = new WebView2 { CreationProperties = new CoreWebView2CreationProperties { UserDataFolder = _userData }, Visibility = Visibility.Collapsed };
             ContentGrid.Children.Add(wv);
 
-            var title = new TextBlock { Text = Loc.T("New tab"), MaxWidth = 150, TextTrimming = TextTrimming.CharacterEllipsis, VerticalAlignment = VerticalAlignment.Center, Foreground = (Brush)FindResource("Txt"), FontSize = 12 };
-            var close = new Button { Content = "✕", Margin = new Thickness(8, 0, 0, 0), Padding = new Thickness(4, 0, 4, 0), Background = Brushes.Transparent, BorderThickness = new Thickness(0), Foreground = (Brush)FindResource("Muted"), Cursor = Cursors.Hand, FontSize = 11 };
+            var title = new TextBlock { Text = Loc.T("New tab"), MaxWidth = 150, TextTrimming = TextTrimming.CharacterEllipsis, VerticalAlignment = VerticalAlignment.Center, FontSize = 12 };
+            var close = new Button { Content = "✕", Margin = new Thickness(8, 0, 0, 0), Padding = new Thickness(4, 0, 4, 0), Background = Brushes.Transparent, BorderThickness = new Thickness(0), Cursor = Cursors.Hand, FontSize = 11 };
+            title.SetResourceReference(TextBlock.ForegroundProperty, "Txt"); close.SetResourceReference(Control.ForegroundProperty, "Muted");
             var header = new StackPanel { Orientation = Orientation.Horizontal };
             header.Children.Add(title); header.Children.Add(close);
             var chip = new Border { Padding = new Thickness(10, 5, 6, 5), Margin = new Thickness(1, 0, 1, 0), CornerRadius = new CornerRadius(8, 8, 0, 0), Background = (Brush)FindResource("BgTab"), Cursor = Cursors.Hand, Child = header };
@@ -238,12 +240,15 @@ namespace LogosBrowser
                 else
                     s = SearchUrl(s);
             }
+            // A scheme with a malformed or empty host, such as "https://", is not a URI; the input
+            // is ignored.
+            if (!Uri.TryCreate(s, UriKind.Absolute, out var uri)) return;
             tab.Internal = false;
             tab.Url = s;
             // Setting Source before initialization is allowed; WebView2 navigates once the core is
             // ready, so both branches assign it.
-            if (tab.Wv.CoreWebView2 != null) tab.Wv.Source = new Uri(s);
-            else tab.Wv.Source = new Uri(s);
+            if (tab.Wv.CoreWebView2 != null) tab.Wv.Source = uri;
+            else tab.Wv.Source = uri;
             if (_active == tab) UpdateAddr();
         }
 
@@ -273,9 +278,10 @@ namespace LogosBrowser
         // ============== WebView2 messages from internal pages ==============
         private void OnWebMessage(Tab tab, CoreWebView2WebMessageReceivedEventArgs args)
         {
-            // Only pages rendered locally may send commands; messages from external sites are
-            // dropped.
-            if (!tab.Internal) return;
+            // Only pages rendered locally (NavigateToString gives them about:blank or a data URL)
+            // may send commands; messages from external sites are dropped, also after Back has
+            // returned to one while the Internal flag is still set.
+            if (!tab.Internal || (args.Source != "about:blank" && !args.Source.StartsWith("data:"))) return;
             string json;
             try { json = args.TryGetWebMessageAsString(); } catch { return; }
             if (string.IsNullOrEmpty(json)) return;
@@ -399,9 +405,10 @@ namespace LogosBrowser
                 {
                     Content = "🌐 " + (string.IsNullOrEmpty(bm.title) ? bm.url : bm.title),
                     Background = Brushes.Transparent, BorderThickness = new Thickness(0),
-                    Foreground = (Brush)FindResource("Muted"), Cursor = Cursors.Hand, FontSize = 12,
+                    Cursor = Cursors.Hand, FontSize = 12,
                     Margin = new Thickness(2, 0, 2, 0), Padding = new Thickness(6, 2, 6, 2)
                 };
+                btn.SetResourceReference(Control.ForegroundProperty, "Muted");
                 btn.Click += (s, e) => Navigate(_active, bm.url);
                 BookmarksPanel.Children.Add(btn);
             }
@@ -611,6 +618,9 @@ namespace LogosBrowser
             else if (e.Key == Key.Escape) { _omniPopup.IsOpen = false; }
             else if (e.Key == Key.Enter)
             {
+                // Forgets the query so a suggestion response still in flight does not reopen the
+                // popup.
+                _omniQuery = null;
                 if (open && _omniList.SelectedIndex >= 0) CommitOmni();
                 else { _omniPopup.IsOpen = false; Omni(AddrBox.Text); }
                 e.Handled = true;
