@@ -246,9 +246,8 @@ namespace LogosBrowser
             tab.Internal = false;
             tab.Url = s;
             // Setting Source before initialization is allowed; WebView2 navigates once the core is
-            // ready, so both branches assign it.
-            if (tab.Wv.CoreWebView2 != null) tab.Wv.Source = uri;
-            else tab.Wv.Source = uri;
+            // ready.
+            tab.Wv.Source = uri;
             if (_active == tab) UpdateAddr();
         }
 
@@ -604,7 +603,7 @@ namespace LogosBrowser
                 _omniPopup.IsOpen = false;
                 // Search rows hold the raw text, which Navigate turns into a search or address
                 // just like typed input.
-                Navigate(_active, it.IsSearch ? it.Url : it.Url);
+                Navigate(_active, it.Url);
             }
         }
 
