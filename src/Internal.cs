@@ -266,11 +266,10 @@ window.addEventListener('DOMContentLoaded',function(){var el=document.getElement
         static string About()
         {
             // VersionString is escaped before output, like the .NET runtime version below.
-            string osv = Environment.OSVersion.VersionString;
             return Head("About") + "<div class='page'><h1><span style='display:inline-flex;width:34px;height:34px;background:linear-gradient(135deg,var(--accent),#2dd36f);border-radius:9px;align-items:center;justify-content:center;color:#fff;font-weight:700'>Σ</span> LOGOS SIGMA</h1><div class='sub'>" + Esc(Loc.T("Secure web browser · LOGOS Research Institute, Da Nang, Vietnam")) + "</div>"
                 + "<div class='kv'><span class='k'>Engine</span><span class='v'>WebView2 (Edge / Chromium)</span></div>"
                 + "<div class='kv'><span class='k'>.NET</span><span class='v'>" + Esc(Environment.Version.ToString()) + "</span></div>"
-                + "<div class='kv'><span class='k'>" + Esc(Loc.T("Platform")) + "</span><span class='v'>" + Esc(osv) + "</span></div>"
+                + "<div class='kv'><span class='k'>" + Esc(Loc.T("Platform")) + "</span><span class='v'>" + Esc(Environment.OSVersion.VersionString) + "</span></div>"
                 + "<div class='note' style='line-height:1.7'><b>LOGOS-PR PageRank</b> · <b>SIGMA-MR SHA-261</b> · <b>Ad blocker</b></div>"
                 + "<div style='margin-top:18px'><button class='btn' onclick=\"nav('https://coccoc.com')\">" + Esc(Loc.T("Learn more about Vietnamese browsers")) + "</button></div></div>" + Foot();
         }

@@ -297,9 +297,7 @@ namespace LogosBrowser
                         Navigate(tab, root.GetProperty("url").GetString());
                         break;
                     case "set":
-                        var key = root.GetProperty("key").GetString();
-                        var v = root.GetProperty("value");
-                        ApplySetting(key, v);
+                        ApplySetting(root.GetProperty("key").GetString(), root.GetProperty("value"));
                         break;
                     case "clearData":
                         // The returned task is not awaited, so the message handler returns before
@@ -398,17 +396,15 @@ namespace LogosBrowser
             BookmarksPanel.Children.Clear();
             foreach (var b in Store.Bookmarks)
             {
-                // Copies the loop variable so each button's handler keeps its own bookmark.
-                var bm = b;
                 var btn = new Button
                 {
-                    Content = "🌐 " + (string.IsNullOrEmpty(bm.title) ? bm.url : bm.title),
+                    Content = "🌐 " + (string.IsNullOrEmpty(b.title) ? b.url : b.title),
                     Background = Brushes.Transparent, BorderThickness = new Thickness(0),
                     Cursor = Cursors.Hand, FontSize = 12,
                     Margin = new Thickness(2, 0, 2, 0), Padding = new Thickness(6, 2, 6, 2)
                 };
                 btn.SetResourceReference(Control.ForegroundProperty, "Muted");
-                btn.Click += (s, e) => Navigate(_active, bm.url);
+                btn.Click += (s, e) => Navigate(_active, b.url);
                 BookmarksPanel.Children.Add(btn);
             }
         }
