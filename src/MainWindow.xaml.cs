@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -31,7 +34,7 @@ namespace LogosBrowser
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             "LogosBrowser", "WebView2");
 
-        private System.Windows.Controls.Primitives.Popup _omniPopup;
+        private Popup _omniPopup;
         private ListBox _omniList;
         private bool _suppressOmni;
         private bool _started;
@@ -233,9 +236,9 @@ namespace LogosBrowser
                 ShowInternal(tab, s);
                 return;
             }
-            if (!System.Text.RegularExpressions.Regex.IsMatch(s, @"^[a-z]+://", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            if (!Regex.IsMatch(s, @"^[a-z]+://", RegexOptions.IgnoreCase))
             {
-                if (System.Text.RegularExpressions.Regex.IsMatch(s, @"^[\w.-]+\.[a-z]{2,}(/|$|:|\?)", System.Text.RegularExpressions.RegexOptions.IgnoreCase) && !s.Contains(' '))
+                if (Regex.IsMatch(s, @"^[\w.-]+\.[a-z]{2,}(/|$|:|\?)", RegexOptions.IgnoreCase) && !s.Contains(' '))
                     s = "https://" + s;
                 else
                     s = SearchUrl(s);
@@ -360,7 +363,7 @@ namespace LogosBrowser
                 var op = e.DownloadOperation;
                 // ResultFilePath may be null before a target is chosen, giving an empty name.
                 // Newest downloads go first in the list.
-                var rec = new DownloadRec { name = System.IO.Path.GetFileName(op.ResultFilePath ?? ""), url = op.Uri, state = "in progress" };
+                var rec = new DownloadRec { name = Path.GetFileName(op.ResultFilePath ?? ""), url = op.Uri, state = "in progress" };
                 Store.Downloads.Insert(0, rec);
                 // State changes update the record in place but do not re-render the downloads
                 // page.
@@ -484,7 +487,7 @@ namespace LogosBrowser
         };
 
         // ---------------- omnibox suggestions ----------------
-        private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(4) };
+        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(4) };
         private void SetBrush(string k, string c) => Resources[k] = new SolidColorBrush((Color)ColorConverter.ConvertFromString(c));
         private void SetupOmni()
         {
@@ -494,7 +497,7 @@ namespace LogosBrowser
             var panel = new Border { BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8), Padding = new Thickness(4), Child = _omniList };
             panel.SetResourceReference(Border.BackgroundProperty, "BgMain");
             panel.SetResourceReference(Border.BorderBrushProperty, "Bord");
-            _omniPopup = new System.Windows.Controls.Primitives.Popup { PlacementTarget = AddrBox, Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom, StaysOpen = false, AllowsTransparency = true, Focusable = false, Child = panel };
+            _omniPopup = new Popup { PlacementTarget = AddrBox, Placement = PlacementMode.Bottom, StaysOpen = false, AllowsTransparency = true, Focusable = false, Child = panel };
         }
 
         private class OmniItem { public string Url, Title; public bool IsSearch; }
@@ -565,7 +568,7 @@ namespace LogosBrowser
                 if (k >= 7) break;
                 // Skips a suggestion equal to the typed text, since that row already exists; at
                 // most 7 web rows are appended.
-                if (string.Equals(s, q, System.StringComparison.OrdinalIgnoreCase)) continue;
+                if (string.Equals(s, q, StringComparison.OrdinalIgnoreCase)) continue;
                 _omniList.Items.Add(MakeOmniRow(new OmniItem { Url = s, Title = s, IsSearch = true }, "🔍"));
                 k++;
             }
